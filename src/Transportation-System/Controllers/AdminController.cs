@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.Web;
+using System.Web.Mvc;
+using Transportation_System.Models;
+
+namespace Transportation_System.Controllers
+{
+    public class AdminController : Controller
+    {
+        private Transportation_System.Models.Interface repo;
+
+
+        public AdminController(Models.Interface nin)
+        {
+            repo = nin;
+        }
+        public ActionResult AdminUI()
+        {
+            if (Session["admin"] != null)
+            {
+                return View();
+            }
+            else
+            {
+                return RedirectToAction("AdminLogin");
+            }
+        }
+
+        public ActionResult AdminLogin()
+        {
+            return View();
+        }
+
+        public ActionResult StudentData()
+        {
+            if (Session["admin"] != null)
+            {
+                List<Transportation_System.Models.student> std = repo.show_data();
+                ViewBag.X = std;
+                return View();
+            }
+            else
+            {
+                return View("AdminLogin");
+            }
+
+        }
+
+
+        public ActionResult ReviewData()
+        {
+            if (Session["admin"] != null)
+            {
+                List<Transportation_System.Models.review> std = repo.show_review();
+                ViewBag.X = std;
+                return View();
+            }
+            else
+            {
+                return View("AdminLogin");
+            }
+        }
+
+
+        public ActionResult DeleteReview(int id = 0)
+        {
+            if (Session["admin"] != null)
+            {
+                repo.delete_review(id);
+                return View("AdminUI");
+            }
+
+            else
+            {
+                return View("AdminLogin");
+            }
+        }
+        public ActionResult DeleteStudent(int id = 0)
+        {
+            if (Session["admin"] != null)
+            {
+                repo.delete_stdnt(id);
+                return View("AdminUI");
+            }
+            else
+            {
+                return View("AdminLogin");
+            }
+        }
+
+        [HttpPost]
+        public ActionResult AdminLogin(admin obj)
+        {
+
+
+            admin ans = repo.AdminLogin(obj);
+            if (ans != null)
+            {
+                Session["admin"] = obj;
+                return RedirectToAction("../Admin/AdminUI");
+            }
+            else
+            {
+                return RedirectToAction("../Admin/AdminLogin");
+            }
+        }
+
+
+        public ActionResult logout()
+        {
+            Session.Abandon();
+            return RedirectToAction("../Admin/AdminLogin");
+
+        }
+    }
+}
