@@ -1,0 +1,1 @@
+<%@ Application Inherits="Transportation_System.MvcApplication" Language="C#" %>
