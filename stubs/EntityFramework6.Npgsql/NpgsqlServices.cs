@@ -1,7 +1,7 @@
 // Stand-in for EntityFramework6.Npgsql (EF6's PostgreSQL provider), which no registry here serves.
-// Only what this application needs: a provider manifest for the store types int4 and text, SQL for
-// the query trees its LINQ and Find calls produce (scan, filter, project, limit), inserts that return
-// the generated key, deletes, and the database-exists check. Connections and commands are Npgsql's.
+// Only what this application needs: a manifest for the store types int4 and text, SQL for the query
+// trees its LINQ and Find calls produce, inserts returning the generated key, deletes, and the
+// database-exists check. Connections and commands are Npgsql's own.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -20,7 +20,7 @@ namespace Npgsql
 
         protected override string GetDbProviderManifestToken(DbConnection connection) => "15";
 
-        protected override DbProviderManifest GetDbProviderManifest(string manifestToken) => new Manifest();
+        protected override DbProviderManifest GetDbProviderManifest(string manifestToken) => new NpgsqlManifest();
 
         protected override bool DbDatabaseExists(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
         {
@@ -47,108 +47,75 @@ namespace Npgsql
             command.CommandText = new SqlWriter { Command = command }.Sql(commandTree);
             return CreateCommandDefinition(command);
         }
+    }
 
-        class SqlWriter
+    class SqlWriter
+    {
+        public NpgsqlCommand Command;
+
+        public string Sql(DbCommandTree tree) => tree switch
         {
-            public NpgsqlCommand Command;
+            DbQueryCommandTree query => Select(query.Query),
+            DbInsertCommandTree insert => "INSERT INTO " + From(insert.Target)
+                + " (" + string.Join(", ", insert.SetClauses.Cast<DbSetClause>().Select(c => Quote(((DbPropertyExpression)c.Property).Property.Name)))
+                + ") VALUES (" + string.Join(", ", insert.SetClauses.Cast<DbSetClause>().Select(c => Sql(c.Value))) + ")"
+                + (insert.Returning == null ? "" : " RETURNING " + Columns((DbNewInstanceExpression)insert.Returning)),
+            DbDeleteCommandTree delete => "DELETE FROM " + From(delete.Target) + " WHERE " + Sql(delete.Predicate),
+            _ => throw new NotSupportedException(tree.CommandTreeKind.ToString()),
+        };
 
-            public string Sql(DbCommandTree tree)
-            {
-                switch (tree)
-                {
-                    case DbQueryCommandTree query:
-                        return Select(query.Query);
-                    case DbInsertCommandTree insert:
-                        var clauses = insert.SetClauses.Cast<DbSetClause>();
-                        return "INSERT INTO " + From(insert.Target)
-                            + " (" + string.Join(", ", clauses.Select(c => Quote(((DbPropertyExpression)c.Property).Property.Name)))
-                            + ") VALUES (" + string.Join(", ", clauses.Select(c => Sql(c.Value))) + ")"
-                            + (insert.Returning == null ? "" : " RETURNING " + Columns((DbNewInstanceExpression)insert.Returning));
-                    case DbDeleteCommandTree delete:
-                        return "DELETE FROM " + From(delete.Target) + " WHERE " + Sql(delete.Predicate);
-                }
-                throw new NotSupportedException(tree.CommandTreeKind.ToString());
-            }
+        string Select(DbExpression e) => e switch
+        {
+            DbScanExpression _ => "SELECT * FROM " + Relation(e),
+            DbFilterExpression filter => "SELECT * FROM " + From(filter.Input) + " WHERE " + Sql(filter.Predicate),
+            DbProjectExpression project => "SELECT " + Columns((DbNewInstanceExpression)project.Projection) + " FROM " + From(project.Input),
+            DbLimitExpression limit => "SELECT * FROM " + Relation(limit.Argument) + " AS \"limited\" LIMIT " + Sql(limit.Limit),
+            _ => throw new NotSupportedException(e.ExpressionKind.ToString()),
+        };
 
-            string Select(DbExpression e)
-            {
-                switch (e)
-                {
-                    case DbScanExpression scan:
-                        return "SELECT * FROM " + Relation(scan);
-                    case DbFilterExpression filter:
-                        return "SELECT * FROM " + From(filter.Input) + " WHERE " + Sql(filter.Predicate);
-                    case DbProjectExpression project:
-                        return "SELECT " + Columns((DbNewInstanceExpression)project.Projection) + " FROM " + From(project.Input);
-                    case DbLimitExpression limit:
-                        return "SELECT * FROM " + Relation(limit.Argument) + " AS \"limited\" LIMIT " + Sql(limit.Limit);
-                }
-                throw new NotSupportedException(e.ExpressionKind.ToString());
-            }
+        string Relation(DbExpression e) => e is DbScanExpression scan ? Quote(scan.Target.Table ?? scan.Target.Name) : "(" + Select(e) + ")";
 
-            string Relation(DbExpression e) =>
-                e is DbScanExpression scan ? Quote(scan.Target.Table ?? scan.Target.Name) : "(" + Select(e) + ")";
+        string From(DbExpressionBinding binding) => Relation(binding.Expression) + " AS " + Quote(binding.VariableName);
 
-            string From(DbExpressionBinding binding) => Relation(binding.Expression) + " AS " + Quote(binding.VariableName);
+        string Columns(DbNewInstanceExpression row) =>
+            string.Join(", ", row.Arguments.Select((a, i) => Sql(a) + " AS " + Quote(((RowType)row.ResultType.EdmType).Properties[i].Name)));
 
-            string Columns(DbNewInstanceExpression row) =>
-                string.Join(", ", row.Arguments.Select((a, i) => Sql(a) + " AS " + Quote(((RowType)row.ResultType.EdmType).Properties[i].Name)));
+        string Sql(DbExpression e) => e switch
+        {
+            DbPropertyExpression property => Sql(property.Instance) + "." + Quote(property.Property.Name),
+            DbVariableReferenceExpression variable => Quote(variable.VariableName),
+            DbParameterReferenceExpression parameter => "@" + parameter.ParameterName,
+            DbConstantExpression constant => "@" + Command.Parameters.AddWithValue("k" + Command.Parameters.Count, constant.Value).ParameterName,
+            DbNullExpression _ => "NULL",
+            DbComparisonExpression equals when e.ExpressionKind == DbExpressionKind.Equals => "(" + Sql(equals.Left) + " = " + Sql(equals.Right) + ")",
+            DbAndExpression and => "(" + Sql(and.Left) + " AND " + Sql(and.Right) + ")",
+            DbOrExpression or => "(" + Sql(or.Left) + " OR " + Sql(or.Right) + ")",
+            DbNotExpression not => "(NOT " + Sql(not.Argument) + ")",
+            DbIsNullExpression isNull => "(" + Sql(isNull.Argument) + " IS NULL)",
+            _ => throw new NotSupportedException(e.ExpressionKind.ToString()),
+        };
 
-            string Sql(DbExpression e)
-            {
-                switch (e)
-                {
-                    case DbPropertyExpression property:
-                        return Sql(property.Instance) + "." + Quote(property.Property.Name);
-                    case DbVariableReferenceExpression variable:
-                        return Quote(variable.VariableName);
-                    case DbParameterReferenceExpression parameter:
-                        return "@" + parameter.ParameterName;
-                    case DbConstantExpression constant:
-                        var name = "k" + Command.Parameters.Count;
-                        Command.Parameters.AddWithValue(name, constant.Value);
-                        return "@" + name;
-                    case DbNullExpression _:
-                        return "NULL";
-                    case DbComparisonExpression equals when e.ExpressionKind == DbExpressionKind.Equals:
-                        return "(" + Sql(equals.Left) + " = " + Sql(equals.Right) + ")";
-                    case DbAndExpression and:
-                        return "(" + Sql(and.Left) + " AND " + Sql(and.Right) + ")";
-                    case DbOrExpression or:
-                        return "(" + Sql(or.Left) + " OR " + Sql(or.Right) + ")";
-                    case DbNotExpression not:
-                        return "(NOT " + Sql(not.Argument) + ")";
-                    case DbIsNullExpression isNull:
-                        return "(" + Sql(isNull.Argument) + " IS NULL)";
-                }
-                throw new NotSupportedException(e.ExpressionKind.ToString());
-            }
+        static string Quote(string name) => "\"" + name + "\"";
+    }
 
-            static string Quote(string name) => "\"" + name + "\"";
+    class NpgsqlManifest : DbXmlEnabledProviderManifest
+    {
+        public NpgsqlManifest() : base(XmlReader.Create(new StringReader(
+            "<ProviderManifest Namespace=\"Npgsql\" xmlns=\"http://schemas.microsoft.com/ado/2006/04/edm/providermanifest\"><Types>"
+            + "<Type Name=\"int4\" PrimitiveTypeKind=\"Int32\" /><Type Name=\"text\" PrimitiveTypeKind=\"String\"><FacetDescriptions>"
+            + "<MaxLength DefaultValue=\"1073741823\" Constant=\"true\" /><Unicode DefaultValue=\"true\" Constant=\"true\" />"
+            + "<FixedLength DefaultValue=\"false\" Constant=\"true\" /></FacetDescriptions></Type></Types><Functions /></ProviderManifest>")))
+        {
         }
 
-        class Manifest : DbXmlEnabledProviderManifest
+        public override TypeUsage GetEdmType(TypeUsage storeType)
         {
-            public Manifest() : base(XmlReader.Create(new StringReader(
-                "<ProviderManifest Namespace=\"Npgsql\" xmlns=\"http://schemas.microsoft.com/ado/2006/04/edm/providermanifest\"><Types>"
-                + "<Type Name=\"int4\" PrimitiveTypeKind=\"Int32\" /><Type Name=\"text\" PrimitiveTypeKind=\"String\"><FacetDescriptions>"
-                + "<MaxLength DefaultValue=\"1073741823\" Constant=\"true\" /><Unicode DefaultValue=\"true\" Constant=\"true\" /><FixedLength DefaultValue=\"false\" Constant=\"true\" />"
-                + "</FacetDescriptions></Type>"
-                + "</Types><Functions /></ProviderManifest>")))
-            {
-            }
-
-            public override TypeUsage GetEdmType(TypeUsage storeType)
-            {
-                var type = PrimitiveType.GetEdmPrimitiveType(((PrimitiveType)storeType.EdmType).PrimitiveTypeKind);
-                return type.PrimitiveTypeKind == PrimitiveTypeKind.String
-                    ? TypeUsage.CreateStringTypeUsage(type, true, false)
-                    : TypeUsage.CreateDefaultTypeUsage(type);
-            }
-
-            public override TypeUsage GetStoreType(TypeUsage edmType) => throw new NotSupportedException();
-
-            protected override XmlReader GetDbInformation(string informationType) => throw new NotSupportedException();
+            var type = PrimitiveType.GetEdmPrimitiveType(((PrimitiveType)storeType.EdmType).PrimitiveTypeKind);
+            return type.PrimitiveTypeKind == PrimitiveTypeKind.String ? TypeUsage.CreateStringTypeUsage(type, true, false) : TypeUsage.CreateDefaultTypeUsage(type);
         }
+
+        public override TypeUsage GetStoreType(TypeUsage edmType) => throw new NotSupportedException();
+
+        protected override XmlReader GetDbInformation(string informationType) => throw new NotSupportedException();
     }
 }
