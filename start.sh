@@ -40,7 +40,7 @@ serve() { fastcgi-mono-server4 /applications=/:$PWD/src /socket=tcp:127.0.0.1:$F
 [ "$1" = test ] || { serve; exit; }
 
 serve & server=$!
-until curl -sf http://127.0.0.1:$PORT/ >/dev/null; do sleep 1; done
+timeout 300 bash -c "until curl -sf http://127.0.0.1:$PORT/ >/dev/null; do sleep 1; done"
 psql -qh 127.0.0.1 -U transport -c "INSERT INTO admin (\"Name\", \"Password\") SELECT 'testadmin', 'testpass' WHERE NOT EXISTS (SELECT 1 FROM admin WHERE \"Name\" = 'testadmin')"
 SITE=http://127.0.0.1:$PORT dotnet test tests && status=0 || status=$?
 kill $server
