@@ -36,10 +36,10 @@ http {
 END
 nginx -c $conf
 trap 'nginx -c $conf -s stop' EXIT
-serve() { fastcgi-mono-server4 /applications=/:$PWD/src /socket=tcp:127.0.0.1:$FCGI_PORT; }
-[ "$1" = test ] || { serve; exit; }
+serve="fastcgi-mono-server4 /applications=/:$PWD/src /socket=tcp:127.0.0.1:$FCGI_PORT"
+[ "$1" = test ] || { $serve; exit; }
 
-serve & server=$!
+$serve & server=$!
 timeout 300 bash -c "until curl -sf http://127.0.0.1:$PORT/ >/dev/null; do sleep 1; done"
 psql -qh 127.0.0.1 -U transport -c "INSERT INTO admin (\"Name\", \"Password\") SELECT 'testadmin', 'testpass' WHERE NOT EXISTS (SELECT 1 FROM admin WHERE \"Name\" = 'testadmin')"
 SITE=http://127.0.0.1:$PORT dotnet test tests && status=0 || status=$?
