@@ -49,7 +49,7 @@ public class SiteTests
     }
 
     [Fact]
-    public async Task SignUpSavesTheStudentAndTakesTheName()
+    public async Task SignUpSavesTheStudent()
     {
         Assert.Equal("/Student/StudentUI", await Redirect("/Student/SignupAction", $"Username={user}&Password=pw&Email=e&Cnic=c"));
         Assert.Equal("1", Sql($"SELECT count(*) FROM signup WHERE \"Username\" = '{user}'"));
