@@ -127,8 +127,12 @@ public class SiteTests
         foreach (var (list, delete, table) in new[] { ("StudentData", "DeleteStudent", "student WHERE \"Cnic\""), ("ReviewData", "DeleteReview", "review WHERE review") })
         {
             var link = $"/Admin/{delete}/" + Sql($"SELECT \"Id\" FROM {table} = '{user}'");
-            Assert.Contains($"href=\"{link}\"", await client.GetStringAsync("/Admin/" + list));
-            Assert.Contains("<h2>Admin</h2>", await client.GetStringAsync(link));
+            var page = await client.GetStringAsync("/Admin/" + list);
+            Assert.Contains($"action=\"{link}\"", page);
+            await client.GetAsync(link);
+            Assert.Equal("1", Sql($"SELECT count(*) FROM {table} = '{user}'"));
+            var token = page.Split("__RequestVerificationToken\" type=\"hidden\" value=\"")[1].Split('"')[0];
+            Assert.Contains("<h2>Admin</h2>", await PostPage(link, "__RequestVerificationToken=" + WebUtility.UrlEncode(token)));
             Assert.Equal("0", Sql($"SELECT count(*) FROM {table} = '{user}'"));
         }
     }

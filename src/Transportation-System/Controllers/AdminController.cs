@@ -62,6 +62,7 @@ namespace Transportation_System.Controllers
         }
 
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeleteReview(int id = 0)
         {
             if (Session["admin"] != null)
@@ -75,6 +76,7 @@ namespace Transportation_System.Controllers
                 return View("AdminLogin");
             }
         }
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeleteStudent(int id = 0)
         {
             if (Session["admin"] != null)
