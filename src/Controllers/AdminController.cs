@@ -10,9 +10,9 @@ namespace Transportation_System.Controllers
         private Transportation_System.Models.Interface repo;
 
 
-        public AdminController(Models.Interface nin)
+        public AdminController(Models.Interface repository)
         {
-            repo = nin;
+            repo = repository;
         }
         public ActionResult AdminUI()
         {
@@ -35,8 +35,7 @@ namespace Transportation_System.Controllers
         {
             if (Session["admin"] != null)
             {
-                List<Transportation_System.Models.student> std = repo.show_data();
-                ViewBag.X = std;
+                ViewBag.X = repo.show_data();
                 return View();
             }
             else
@@ -51,8 +50,7 @@ namespace Transportation_System.Controllers
         {
             if (Session["admin"] != null)
             {
-                List<Transportation_System.Models.review> std = repo.show_review();
-                ViewBag.X = std;
+                ViewBag.X = repo.show_review();
                 return View();
             }
             else

@@ -13,9 +13,9 @@ namespace Transportation_System.Controllers
 
         private Transportation_System.Models.Database1Entities6 db = new Transportation_System.Models.Database1Entities6();
 
-        public StudentController(Models.Interface nin)
+        public StudentController(Models.Interface repository)
         {
-            repo = nin;
+            repo = repository;
         }
         //
         // GET: /Student/Create
