@@ -35,7 +35,7 @@ namespace Transportation_System.Controllers
         {
             if (Session["admin"] != null)
             {
-                ViewBag.X = repo.show_data();
+                ViewBag.Rows = repo.show_data();
                 return View();
             }
             else
@@ -50,7 +50,7 @@ namespace Transportation_System.Controllers
         {
             if (Session["admin"] != null)
             {
-                ViewBag.X = repo.show_review();
+                ViewBag.Rows = repo.show_review();
                 return View();
             }
             else
