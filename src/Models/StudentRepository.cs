@@ -84,10 +84,7 @@ namespace Transportation_System.Models
             using (Database1Entities6 db = new Database1Entities6())
             {
 
-                student stn = db.students.Find(id);
-
-
-                return stn;
+                return db.students.Find(id);
             }
         }
         public admin AdminLogin(admin obj)
@@ -96,8 +93,7 @@ namespace Transportation_System.Models
             {
                 var name = obj.Name;
                 var pass = obj.Password;
-                admin var = db.admins.FirstOrDefault(x => x.Name == name && x.Password == pass);
-                return var;
+                return db.admins.FirstOrDefault(x => x.Name == name && x.Password == pass);
 
             }
         }
@@ -108,8 +104,7 @@ namespace Transportation_System.Models
             {
                 var name = obj.Username;
                 var pass = obj.Password;
-                signup var = db.signups.FirstOrDefault(x => x.Username == name && x.Password == pass);
-                return var;
+                return db.signups.FirstOrDefault(x => x.Username == name && x.Password == pass);
 
             }
         }
@@ -121,10 +116,9 @@ namespace Transportation_System.Models
                 var email = obj.Email;
                 try
                 {
-                    student var = db.students.First(x => x.Cnic == cnic && x.Email == email);
-                    return var;
+                    return db.students.First(x => x.Cnic == cnic && x.Email == email);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
