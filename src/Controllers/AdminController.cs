@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
 using Transportation_System.Models;
